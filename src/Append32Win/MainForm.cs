@@ -422,6 +422,7 @@ namespace Append32Win
 
                 foreach (var sale in sales)
                 {
+                    sale.Imported = false;
                     var loader = new RKSalesLoader(sale.FullFolderName, sale.DepartmentId, sale.ConceptiontId);
                     var cfs = loader.LoadHeader(checkBoxReserve.Checked);
                     if (cfs.Count == 0)
@@ -461,7 +462,10 @@ namespace Append32Win
             foreach (DataGridViewCell selectedRow in dataGridView1.SelectedCells)
             {
                 var sale = sales[selectedRow.RowIndex];
-                sl.Add(sale);
+                if (!sl.Contains(sale))
+                {
+                    sl.Add(sale);
+                }
             }
 
             sl.Sort((i1, i2) => Nullable.Compare(i1.SalesDate, i2.SalesDate));
