@@ -72,6 +72,15 @@ namespace Append32Win.Tests
         }
 
         /// <summary>
+        /// Папка продаж без строк
+        /// </summary>
+        public static void Empty(string folder)
+        {
+            Write(folder, "SALES.DBF", Sales);
+            Write(folder, "PAYOUTS.DBF", PayOuts);
+        }
+
+        /// <summary>
         /// Папка меню: блюда 101 (код A101), 102 (без кода), 104 (удалено), места, статьи расходов и доходов
         /// </summary>
         public static string Menu(string folder)

@@ -52,6 +52,8 @@ namespace Append32Win.Tests
                     {
                         error = e;
                     }
+
+                    Application.OpenForms.Cast<Form>().ToList().ForEach(form => form.Dispose());
                 }
             });
             thread.SetApartmentState(ApartmentState.STA);
