@@ -17,7 +17,7 @@ namespace Append32Win.Tests
         private static void WithPlugins(Action<Ui> test)
         {
             File.WriteAllText(IntegrationFile, "<httpServerSettings><plugins>" +
-                "<plugin><settings><server serverAddress='http://one'/><salesWatcher ordersPath='/one'/></settings></plugin>" +
+                "<plugin><settings><server serverAddress='http://one?a=1&amp;b=2'/><salesWatcher ordersPath='/one'/></settings></plugin>" +
                 "<plugin><settings><server serverAddress='http://skipped'/></settings></plugin>" +
                 "<plugin><settings><server serverAddress='http://two'/><salesWatcher ordersPath='/two'/></settings></plugin>" +
                 "</plugins></httpServerSettings>");
@@ -41,7 +41,7 @@ namespace Append32Win.Tests
                 var form = new MainForm();
 
                 Assert.True(File.Exists(settingsFile));
-                Assert.Equal(new[] { "1: http://one", "3: http://two" }, Ui.Get<ComboBox>(form, "comboBoxIntegrations").Items.Cast<object>().Select(i => i.ToString()));
+                Assert.Equal(new[] { "1: http://one?a=1&b=2", "3: http://two" }, Ui.Get<ComboBox>(form, "comboBoxIntegrations").Items.Cast<object>().Select(i => i.ToString()));
                 Assert.True(Ui.Get<RadioButton>(form, "radioButtonSelfSettings").Checked);
             });
         }

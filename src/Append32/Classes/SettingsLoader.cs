@@ -98,7 +98,7 @@ namespace Append32Win
                 return null;
             }
 
-            return attr.InnerXml;
+            return attr.Value;
         }
 
         /// <summary>
