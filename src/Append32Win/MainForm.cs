@@ -231,16 +231,16 @@ namespace Append32Win
         private void SaveSessionToXml(ExternalCafeSession externalCafeSession)
         {
             var stringBuilder = new StringBuilder();
-            var oXmlSet = new XmlWriterSettings { Indent = true, CheckCharacters = false, OmitXmlDeclaration = true };
+            var xmlSettings = new XmlWriterSettings { Indent = true, CheckCharacters = false, OmitXmlDeclaration = true };
             var fileName = string.Format("c:\\Sale-{0}.xml", externalCafeSession.SessionNumber);
             File.Delete(fileName);
-            using (var myWriter = File.CreateText(fileName))
+            using (var fileWriter = File.CreateText(fileName))
             {
-                using (var writer = XmlWriter.Create(stringBuilder, oXmlSet))
+                using (var writer = XmlWriter.Create(stringBuilder, xmlSettings))
                 {
                     Serializer.SerializeToDocument(externalCafeSession, writer, externalCafeSession.GetType().Name);
                 }
-                myWriter.Write(stringBuilder.ToString());
+                fileWriter.Write(stringBuilder.ToString());
             }
         }
 
@@ -259,13 +259,13 @@ namespace Append32Win
             });
         }
 
-        private void Button1Click(object sender, EventArgs e)
+        private void ButtonBrowseSalesClick(object sender, EventArgs e)
         {
-            var folderBrowserDialog1 = new FolderBrowserDialog { SelectedPath = tbBackupPath.Text };
-            if (folderBrowserDialog1.ShowDialog(this) == DialogResult.OK)
+            var folderBrowserDialog = new FolderBrowserDialog { SelectedPath = tbBackupPath.Text };
+            if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
             {
-                GetCurrentSettings().SalesPath = folderBrowserDialog1.SelectedPath;
-                LoadFromPath(folderBrowserDialog1.SelectedPath);
+                GetCurrentSettings().SalesPath = folderBrowserDialog.SelectedPath;
+                LoadFromPath(folderBrowserDialog.SelectedPath);
             }
         }
 
@@ -277,16 +277,16 @@ namespace Append32Win
         private void ButtonMenuPathBrowseClick(object sender, EventArgs e)
         {
             var settings = GetCurrentSettings();
-            var folderBrowserDialog1 = new FolderBrowserDialog
+            var folderBrowserDialog = new FolderBrowserDialog
                                            {
                                                SelectedPath = string.IsNullOrEmpty(textBoxMenuPath.Text)
                                                                   ? settings.MenuPath
                                                                   : textBoxMenuPath.Text
                                            };
-            if (folderBrowserDialog1.ShowDialog(this) == DialogResult.OK)
+            if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
             {
-                settings.MenuPath = folderBrowserDialog1.SelectedPath;
-                textBoxMenuPath.Text = folderBrowserDialog1.SelectedPath;
+                settings.MenuPath = folderBrowserDialog.SelectedPath;
+                textBoxMenuPath.Text = folderBrowserDialog.SelectedPath;
             }
         }
 
@@ -424,16 +424,16 @@ namespace Append32Win
                 {
                     sale.Imported = false;
                     var loader = new RKSalesLoader(sale.FullFolderName, sale.DepartmentId, sale.ConceptiontId);
-                    var cfs = loader.LoadHeader(checkBoxReserve.Checked);
-                    if (cfs.Count == 0)
+                    var cafeSessions = loader.LoadHeader(checkBoxReserve.Checked);
+                    if (cafeSessions.Count == 0)
                     {
                         // Если кассовых смен нет, то нам нечего здесь проверять
                         sale.Imported = true;
                     }
                     else
                     {
-                        sale.TotalSum = cfs[0].PayOuts[0].Sum.GetValueOrFakeDefault();
-                        var rmsSessionKey = RmsSessionKey.Create(cfs[0], sale, isChain);
+                        sale.TotalSum = cafeSessions[0].PayOuts[0].Sum.GetValueOrFakeDefault();
+                        var rmsSessionKey = RmsSessionKey.Create(cafeSessions[0], sale, isChain);
                         if (rmsDocsFromDb.ContainsKey(rmsSessionKey))
                         {
                             rmsDocuments.Add(sale.FullFolderName, rmsDocsFromDb[rmsSessionKey]);
@@ -458,27 +458,27 @@ namespace Append32Win
         {
             InitConnection();
 
-            var sl = new List<RKeeperSaleInfo>();
-            foreach (DataGridViewCell selectedRow in dataGridView1.SelectedCells)
+            var selectedSales = new List<RKeeperSaleInfo>();
+            foreach (DataGridViewCell selectedCell in dataGridView1.SelectedCells)
             {
-                var sale = sales[selectedRow.RowIndex];
-                if (!sl.Contains(sale))
+                var sale = sales[selectedCell.RowIndex];
+                if (!selectedSales.Contains(sale))
                 {
-                    sl.Add(sale);
+                    selectedSales.Add(sale);
                 }
             }
 
-            sl.Sort((i1, i2) => Nullable.Compare(i1.SalesDate, i2.SalesDate));
+            selectedSales.Sort((i1, i2) => Nullable.Compare(i1.SalesDate, i2.SalesDate));
 
             if (MessageBox.Show(this, string.Format(Resources.ImportSaleQuestion,
-                Environment.NewLine + string.Join(Environment.NewLine, sl.Select(i => i.ToString()).ToArray())), "", MessageBoxButtons.YesNo) != DialogResult.Yes)
+                Environment.NewLine + string.Join(Environment.NewLine, selectedSales.Select(i => i.ToString()).ToArray())), "", MessageBoxButtons.YesNo) != DialogResult.Yes)
             {
                 return;
             }
 
-            if (sl.Count > 1)
+            if (selectedSales.Count > 1)
             {
-                using (var importForm = new ImportForm(sl, GetCurrentSettings()))
+                using (var importForm = new ImportForm(selectedSales, GetCurrentSettings()))
                 {
                     importForm.ShowDialog();
                 }
@@ -488,7 +488,7 @@ namespace Append32Win
 
             var sb = new StringBuilder();
 
-            foreach (var sale in sl)
+            foreach (var sale in selectedSales)
             {
                 Log.InfoFormat(@"Import: {0}, {1}", sale.SalesDate, sale.FullFolderName);
                 try
@@ -510,7 +510,7 @@ namespace Append32Win
                 catch (Exception ex)
                 {
                     Log.Error(@"Failed ImportSales", ex);
-                    if (sl.Count > 0)
+                    if (selectedSales.Count > 0)
                     {
                         sb.Append(sale);
                         sb.Append(@": ");
@@ -721,7 +721,7 @@ namespace Append32Win
             this.buttonBrowseSales.TabIndex = 3;
             this.buttonBrowseSales.Text = "...";
             this.buttonBrowseSales.UseVisualStyleBackColor = true;
-            this.buttonBrowseSales.Click += new EventHandler(this.Button1Click);
+            this.buttonBrowseSales.Click += new EventHandler(this.ButtonBrowseSalesClick);
             // 
             // label1
             // 
