@@ -63,18 +63,18 @@ namespace Append32Win
 
         private static string SerializeObject(object instance)
         {
-            StringBuilder xmlButtons = new StringBuilder();
+            StringBuilder xmlBuilder = new StringBuilder();
             XmlWriterSettings xmlSettings = new XmlWriterSettings()
             {
                 Indent = false,
                 CheckCharacters = false,
                 OmitXmlDeclaration = true,
             };
-            using (XmlWriter xmlWriter = XmlWriter.Create(xmlButtons, xmlSettings))
+            using (XmlWriter xmlWriter = XmlWriter.Create(xmlBuilder, xmlSettings))
             {
                 Serializer.SerializeToDocument(instance, xmlWriter, instance.GetType().Name);
             }
-            return xmlButtons.ToString();
+            return xmlBuilder.ToString();
         }
 
         /// <summary>

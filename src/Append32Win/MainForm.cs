@@ -113,7 +113,7 @@ namespace Append32Win
 
             UpdateSettingsVisible(radioButtonIntegrationSettings.Checked);
 
-            ApplaySettings();
+            ApplySettings();
         }
 
         private Settings GetCurrentSettings()
@@ -123,7 +123,7 @@ namespace Append32Win
                 : BaseSettings<Settings>.Instance;
         }
 
-        private void ApplaySettings(Settings settings)
+        private void ApplySettings(Settings settings)
         {
             textBoxMenuPath.Text = settings.MenuPath;
 
@@ -397,7 +397,7 @@ namespace Append32Win
                 BaseSettings<Settings>.Save((Settings)settingsForm.SelectedObject);
                 BaseSettings<Settings>.LoadInstance();
 
-                ApplaySettings();
+                ApplySettings();
             }
         }
 
@@ -579,17 +579,17 @@ namespace Append32Win
             new Thread(() => Process.Start(new ProcessStartInfo(Assembly.GetExecutingAssembly().Location))).Start();
         }
 
-        private void UpdateSettingsVisible(bool settinsFromIntegration)
+        private void UpdateSettingsVisible(bool settingsFromIntegration)
         {
-            comboBoxIntegrations.Enabled = settinsFromIntegration;
+            comboBoxIntegrations.Enabled = settingsFromIntegration;
 
             // обновление интерфейса
-            checkBoxReserve.Enabled = !settinsFromIntegration;
-            buttonSettings.Enabled = !settinsFromIntegration;
-            tbBackupPath.Enabled = !settinsFromIntegration;
-            buttonBrowseSales.Enabled = !settinsFromIntegration;
-            textBoxMenuPath.Enabled = !settinsFromIntegration;
-            buttonMenuPathBrowse.Enabled = !settinsFromIntegration;
+            checkBoxReserve.Enabled = !settingsFromIntegration;
+            buttonSettings.Enabled = !settingsFromIntegration;
+            tbBackupPath.Enabled = !settingsFromIntegration;
+            buttonBrowseSales.Enabled = !settingsFromIntegration;
+            textBoxMenuPath.Enabled = !settingsFromIntegration;
+            buttonMenuPathBrowse.Enabled = !settingsFromIntegration;
         }
 
         protected override void Dispose(bool disposing)
@@ -608,7 +608,7 @@ namespace Append32Win
                 return;
 
             UpdateSettingsVisible(false);
-            ApplaySettings();
+            ApplySettings();
         }
 
         private void radioButtonIntegrationSettings_CheckedChanged(object sender, EventArgs e)
@@ -617,7 +617,7 @@ namespace Append32Win
                 return;
 
             UpdateSettingsVisible(true);
-            ApplaySettings();
+            ApplySettings();
         }
 
         private void comboBoxIntegrations_SelectedIndexChanged(object sender, EventArgs e)
@@ -625,7 +625,7 @@ namespace Append32Win
             if (!inited)
                 return;
 
-            ApplaySettings();
+            ApplySettings();
         }
 
         private void checkBoxReserve_CheckedChanged(object sender, EventArgs e)
@@ -633,9 +633,9 @@ namespace Append32Win
             GetCurrentSettings().Reserve = checkBoxReserve.Checked;
         }
 
-        private void ApplaySettings()
+        private void ApplySettings()
         {
-            ApplaySettings(GetCurrentSettings());
+            ApplySettings(GetCurrentSettings());
         }
 
         private IContainer components;
