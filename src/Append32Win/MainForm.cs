@@ -69,7 +69,7 @@ namespace Append32Win
         {
             if (radioButtonIntegrationSettings.Checked)
             {
-                BaseSettings<Settings>.Instance.IntegrationSettingsUrl = (comboBoxIntegrations.SelectedItem as Settings)?.ToString();
+                BaseSettings<Settings>.Instance.IntegrationSettingsUrl = comboBoxIntegrations.SelectedItem?.ToString();
             }
             else
             {
@@ -92,7 +92,7 @@ namespace Append32Win
                 comboBoxIntegrations.SelectedItem =
                     (!String.IsNullOrEmpty(BaseSettings<Settings>.Instance.IntegrationSettingsUrl))
                         ? integrationSettings.FirstOrDefault(
-                            i => i.ToString() == BaseSettings <Settings>.Instance.IntegrationSettingsUrl)
+                            i => i.ToString() == BaseSettings<Settings>.Instance.IntegrationSettingsUrl)
                         : integrationSettings.First();
             }
 
